@@ -1,0 +1,4 @@
+using Xunit;
+
+//the engine stand-in, CompetitionManager and ShareList keep static state
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
