@@ -38,6 +38,7 @@ public class CompetitionManager : MonoBehaviour
 	/// competition_zoneid from the configuration instead.
 	/// </summary>
 	public string zoneIdForCompetition = "28";//id zone on rev3 server
+	public string serverAdress = "http://competition-server.example/revive3/www/delivery/vbcvb";//competition server address
 
 	private static bool DeviceIsConnected { get { return (Application.internetReachability != NetworkReachability.NotReachable); } }
 
@@ -103,7 +104,6 @@ public class CompetitionManager : MonoBehaviour
     {
 		// wait a frame
 		yield return null;
-		string serverAdress = "http://competition-server.example/revive3/www/delivery/vbcvb";
 		
 		//donwload the json from server
 		int bytesDownloaded = 0;
@@ -151,7 +151,6 @@ public class CompetitionManager : MonoBehaviour
 	{
 		// wait a frame
 		yield return null;
-		string serverAdress = "http://competition-server.example/revive3/www/delivery/vbcvb";
 
 		//donwload the json from server
 		int bytesDownloaded = 0;
