@@ -116,15 +116,12 @@ public class CompetitionManager : MonoBehaviour
 			// 50 polls.
 			while(request.isDone == false && waitTime > 0)
 			{
-				waitTime -= Time.deltaTime;
+				waitTime -= 0.1f;
 				if(bytesDownloaded < request.bytesDownloaded)
 				{
 					waitTime = 5;
 					bytesDownloaded = request.bytesDownloaded;
 				}
-				// WaitForSeconds yields more than a frame, yet only Time.deltaTime is subtracted
-				// per step. The real wall time before a timeout can therefore be well over 5
-				// seconds at low frame rates.
 				yield return new WaitForSeconds(0.1f);
 			}
 			
@@ -160,7 +157,7 @@ public class CompetitionManager : MonoBehaviour
         {	
 			while(request.isDone == false && waitTime > 0)
 			{
-				waitTime -= Time.deltaTime;
+				waitTime -= 0.1f;
 				if(bytesDownloaded < request.bytesDownloaded)
 				{
 					waitTime = 5;
@@ -178,6 +175,7 @@ public class CompetitionManager : MonoBehaviour
 			
 			if(string.IsNullOrEmpty(request.error))
             {
+				SetCompetitionVersion(configurationOfCompetition.competition_version);//save new version of competition
 				//server get us json with content for competition
 				yield return StartCoroutine(GetContentFromJson(request.text));
 			}
@@ -280,10 +278,6 @@ public class CompetitionManager : MonoBehaviour
                 //delete old version of TextureFrom local device
                 DeleteOldVersionTexture2D();
 
-                // The new version is saved before the content download succeeds. If that download
-                // fails, the next check sees an equal version and falls back to the saved content.
-                SetCompetitionVersion(configurationOfCompetition.competition_version);//save new version of competition
-
 				WWWForm messageToSend = new WWWForm();
 				// This uses the zone from the configuration, not zoneIdForCompetition.
 				messageToSend.AddField("zoneid", configurationOfCompetition.competition_zoneid);
@@ -348,9 +342,7 @@ public class CompetitionManager : MonoBehaviour
                 string competition_logo = null;
                 string free_car_image = null;
                 
-                // A parse failure raises OnError but does not stop this method. Image URLs that
-                // were not read stay null, so those images are skipped and LoadedCompetition can
-                // still be raised after the error.
+                // A parse failure raises OnError and stops this method.
                 try {
                     //get content for competition
                     //ID
@@ -386,6 +378,7 @@ public class CompetitionManager : MonoBehaviour
                 catch
                 {
                     Error("Parse Exepction");
+                    yield break;
                 }
            
                 ////////////////////////
