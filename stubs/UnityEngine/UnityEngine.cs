@@ -33,7 +33,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : MonoBehaviour, new()
 		{
 			T component = new T();
-			component.gameObject = this;
 			component.name = name;
 			return component;
 		}
@@ -42,8 +41,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Object
 	{
 		static readonly List<Coroutine> running = new List<Coroutine>();
-
-		public GameObject gameObject;
 
 		//runs the routine at once up to its first yield
 		public Coroutine StartCoroutine(IEnumerator routine)
