@@ -165,9 +165,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (loadedFrom != PrefsFile)
+				string file = PrefsFile;
+				if (loadedFrom != file)
 				{
-					loadedFrom = PrefsFile;
+					loadedFrom = file;
 					prefs = File.Exists(loadedFrom) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(loadedFrom)) : new Dictionary<string, string>();
 				}
 				return prefs;
