@@ -121,10 +121,10 @@ public static class ShareList
 	static string SetText(string id, params string[] parameters)
 	{
 		string result = StringManager.Get(id);
-		if(parameters != null)
+		if(parameters != null && parameters.Length > 0)
 		{
-			// Only formatted when parameters are given. With null the localized text is returned
-			// raw, so a text that contains braces is not passed to string.Format.
+			// Only formatted when parameters are given. With null or none the localized text is
+			// returned raw, so a text that contains braces is not passed to string.Format.
 			result = string.Format(result, parameters);
 		}
 		return result;

@@ -49,4 +49,22 @@ public class CompetitionManagerTests
 			Assert.NotNull(contents.no_send_bottom);
 		}
 	}
+
+	[Fact]
+	public void UsesTheDefaultContentWhenNothingIsSaved()
+	{
+		using (CompetitionCheck check = new CompetitionCheck())
+		{
+			check.Write("zone28.txt", check.Read("zone28.txt").Replace("\"competition_version\":1", "\"competition_version\":0"));
+			Directory.CreateDirectory(check.imagePath);
+			File.Copy(Path.Combine(check.folder, "images", "competition_logo.png"), Path.Combine(check.imagePath, "competition_logo0.png"));
+
+			check.Check();
+
+			Assert.Empty(check.errors);
+			Assert.Equal(1, check.loads);
+			Assert.Equal(13, CompetitionManager.instance.contentsOfCompetition.ID);
+			Assert.Equal("maincompetitionbutton", CompetitionManager.instance.contentsOfCompetition.main_competition_button);
+		}
+	}
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Xunit;
 
 public class ShareListTests
@@ -33,5 +35,21 @@ public class ShareListTests
 		ShareList.UpdateShareParameters((ShareList.ShareName)99, null, null, "5", "5");
 		Assert.Equal(6, ShareList.shares.Count);
 		Assert.False(ShareList.shares.ContainsKey((ShareList.ShareName)99));
+	}
+
+	[Fact]
+	public void KeepsACaptionWithBracesAsItIs()
+	{
+		Assert.Equal(6, ShareList.shares.Count);
+		Dictionary<string, string> strings = (Dictionary<string, string>)typeof(StringManager).GetField("strings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		strings["share_carPhoto_caption"] = "My car {new}";
+		try
+		{
+			Assert.Equal("My car {new}", ShareList.SetNewShare(ShareList.ShareName.CarPhoto, null, new[] { "SOME_LINK" }, "1", "1").caption);
+		}
+		finally
+		{
+			strings["share_carPhoto_caption"] = "My car";
+		}
 	}
 }

@@ -76,8 +76,10 @@ public class CompetitionManager : MonoBehaviour
 		
 		if(isConnected == false)
 		{
-			// Reported even while a load is in progress, and it also clears loadingCompetition.
+			// Reported even while a load is in progress, which keeps loadingCompetition until it ends.
+			bool loading = loadingCompetition;
 			Error("No Internet");
+			loadingCompetition = loading;
 		}
 		else
 		{
@@ -318,9 +320,6 @@ public class CompetitionManager : MonoBehaviour
 		// wait a frame
 		yield return null;
 		
-		//save content
-		SaveContent(content);
-		
 		//if server get empty request we report an error
 		if(content == string.Empty)
 		{
@@ -380,6 +379,9 @@ public class CompetitionManager : MonoBehaviour
                     Error("Parse Exepction");
                     yield break;
                 }
+
+                //save content once it has parsed
+                SaveContent(content);
            
                 ////////////////////////
                 //get image for content
@@ -709,8 +711,8 @@ public class CompetitionManager : MonoBehaviour
         PlayerPrefs.Save();
     }
 	
-    //default content when nothing is saved
-	static string defaultJsonContent = "<ObraTiaContentOfCompetition>{\"ID\": 13\"main_competition_button\":\"maincompetitionbutton\",\"main_competition_button_off\":\"maincompetitionbuttonoff\",\"main_competition_button_noInternet\":\"maincompetitionbuttonnoInternet\",\"fc_face_tagline\":\"fcfacetagline\",\"fc_face_rules_1\":\"fcfacerules1\",\"fc_face_rules_3\":\"\",\"fc_face_btn_1\":\"\",\"fc_face_btn_2\":\"\",\"fc_face_ppup_key_received_1\":\"\",\"fc_face_ppup_key_received_2\":\"\",\"competition_logo\":\"http://game-studio.example/images/logo.png\",\"no_send_bottom\":\"\",\"no_send_bottom_txt\":\"\",}</ObraTiaContentOfCompetition>";	
+    //default content when nothing is saved, with text around the markers like the server's answers
+	static string defaultJsonContent = " <ObraTiaContentOfCompetition>{\"ID\": 13,\"main_competition_button\":\"maincompetitionbutton\",\"main_competition_button_off\":\"maincompetitionbuttonoff\",\"main_competition_button_noInternet\":\"maincompetitionbuttonnoInternet\",\"fc_face_tagline\":\"fcfacetagline\",\"fc_face_rules_1\":\"fcfacerules1\",\"fc_face_rules_3\":\"\",\"fc_face_btn_1\":\"\",\"fc_face_btn_2\":\"\",\"fc_face_ppup_key_received_1\":\"\",\"fc_face_ppup_key_received_2\":\"\",\"competition_logo\":\"http://game-studio.example/images/logo.png\",\"no_send_bottom\":\"\",\"no_send_bottom_txt\":\"\"}</ObraTiaContentOfCompetition> ";	
 }
 
 }
