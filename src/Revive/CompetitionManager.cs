@@ -648,18 +648,18 @@ public class CompetitionManager : MonoBehaviour
     }
 
     //SaveTexture2D on local device
-    void SaveTexture2D(string patch, Texture2D texture)
+    void SaveTexture2D(string name, Texture2D texture)
     {
         // The file sits in the parent of persistentDataPath and is named after the key and the
         // saved version. For example, with version 2 it is "competition_logo2.png". An existing
         // file is never overwritten.
-        string directory = Application.persistentDataPath + "/../" + patch + GetCompetitionVersion() + ".png";
+        string path = Application.persistentDataPath + "/../" + name + GetCompetitionVersion() + ".png";
 
-        if (!File.Exists(directory))
+        if (!File.Exists(path))
         {
             byte[] bytes = texture.EncodeToPNG();
 
-            File.WriteAllBytes(directory, bytes);
+            File.WriteAllBytes(path, bytes);
         }
     }
 
