@@ -203,13 +203,13 @@ public class CompetitionManager : MonoBehaviour
 		// "a<Tag>{...}</Tag>b" splits into 3 parts and part 1 is the JSON. With nothing before or
 		// after the markers, RemoveEmptyEntries leaves fewer than 3 parts, and that is reported as
 		// "No Configuration".
-		string[] temp = configuration.Split( new string[]{"<ObraTiaConfigurationOfCompetition>","</ObraTiaConfigurationOfCompetition>"}, StringSplitOptions.RemoveEmptyEntries );
+		string[] parts = configuration.Split( new string[]{"<ObraTiaConfigurationOfCompetition>","</ObraTiaConfigurationOfCompetition>"}, StringSplitOptions.RemoveEmptyEntries );
 		
-		if(temp.Length == 3)
+		if(parts.Length == 3)
 		{
 			try
 			{
-				string mainPart = temp[1];
+				string mainPart = parts[1];
 				object objectOfConfiguration = Json.Deserialize( mainPart );//parse json on object
 				
 				// Any missing key or failed cast in this block is caught below and reported as
@@ -328,11 +328,11 @@ public class CompetitionManager : MonoBehaviour
 		else
 		{
 			// The same three-part marker rule as for the configuration.
-			string[] temp = content.Split( new string[]{"<ObraTiaContentOfCompetition>","</ObraTiaContentOfCompetition>"}, StringSplitOptions.RemoveEmptyEntries );
+			string[] parts = content.Split( new string[]{"<ObraTiaContentOfCompetition>","</ObraTiaContentOfCompetition>"}, StringSplitOptions.RemoveEmptyEntries );
 			
-			if(temp.Length == 3)
+			if(parts.Length == 3)
 			{
-                string contentOfCompetitionJson = temp[1];
+                string contentOfCompetitionJson = parts[1];
 
                 object objectOfcontent = Json.Deserialize(contentOfCompetitionJson); //parse json on object
                 
