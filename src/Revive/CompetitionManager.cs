@@ -72,9 +72,7 @@ public class CompetitionManager : MonoBehaviour
 	void CheckServer()
 	{
         //check internet connection
-		bool isConnected = DeviceIsConnected;
-		
-		if(isConnected == false)
+		if(DeviceIsConnected == false)
 		{
 			// Reported even while a load is in progress, which keeps loadingCompetition until it ends.
 			bool loading = loadingCompetition;
@@ -209,8 +207,7 @@ public class CompetitionManager : MonoBehaviour
 		{
 			try
 			{
-				string mainPart = parts[1];
-				object objectOfConfiguration = Json.Deserialize( mainPart );//parse json on object
+				object objectOfConfiguration = Json.Deserialize( parts[1] );//parse json on object
 				
 				// Any missing key or failed cast in this block is caught below and reported as
 				// "Configuration Parser Error".
@@ -332,9 +329,7 @@ public class CompetitionManager : MonoBehaviour
 			
 			if(parts.Length == 3)
 			{
-                string contentOfCompetitionJson = parts[1];
-
-                object objectOfcontent = Json.Deserialize(contentOfCompetitionJson); //parse json on object
+                object objectOfcontent = Json.Deserialize(parts[1]); //parse json on object
                 
                 //init references
                 string no_send_bottom = null;
